@@ -10,7 +10,9 @@ namespace VPNClientApp
     public static class UpdateManager
     {
         public const string CURRENT_VERSION = "1.0.2";
-        private const string VERSION_URL = "https://vpn.dorrolorapp.example/updates/version.json";
+        // يغيره متغير البيئة VPN_SERVER_URL
+        internal static readonly string SERVER_URL = Environment.GetEnvironmentVariable("VPN_SERVER_URL") ?? "https://vpn.dorrolorapp.example";
+        private static readonly string VERSION_URL = SERVER_URL + "/updates/version.json";
         private static readonly HttpClient client = new HttpClient();
 
         public static async Task CheckForUpdatesAsync()
