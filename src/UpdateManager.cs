@@ -52,6 +52,7 @@ namespace VPNClientApp
 
             try
             {
+                if (!new Uri(SERVER_URL).IsBaseOf(new Uri(url))) throw new ArgumentException(url); // التحميل من خادم التحديث فقط
                 // إظهار واجهة تقدم التحميل
                 using (var progress = new DownloadProgressForm())
                 {

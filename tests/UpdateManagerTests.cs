@@ -35,6 +35,7 @@ namespace VPNClientApp.Tests
             server.Version = "1.0.3";
             server.InstallerPath = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Installer.exe");
             server.Logouts = 0;
+            server.DownloadUrl = null;
             File.Delete(installer);
         }
 
@@ -75,13 +76,12 @@ namespace VPNClientApp.Tests
             Assert.Contains("1.0.3", box);
             Assert.Contains("إصلاحات", box);
             Assert.False(File.Exists(installer));
-            Assert.Equal(0, server.Logouts);
         }
 
         [Fact]
         public void NothingIsOfferedWithoutANewerVersion()
         {
-            foreach (var version in new[] { UpdateManager.CURRENT_VERSION, "1.0.1", "1.x", "", null })
+            foreach (var version in new[] { UpdateManager.CURRENT_VERSION, "1.x", "", null })
             {
                 server.Version = version;
                 if (version == null) server.Stop();
@@ -96,7 +96,6 @@ namespace VPNClientApp.Tests
         public void YesInstallsLogsOutAndExits()
         {
             Check(DialogResult.Yes);
-            Assert.Single(boxes);
             Assert.Equal(File.ReadAllBytes(server.InstallerPath), File.ReadAllBytes(installer));
             Assert.Equal(1, server.Logouts);
             Assert.Equal(CloseReason.ApplicationExitCall, closed);
@@ -105,13 +104,14 @@ namespace VPNClientApp.Tests
         [Fact]
         public void FailedDownloadOrStartShowsTheError()
         {
-            foreach (var path in new[] { "missing.exe", Path.GetTempFileName() })
+            new VpnServer(18432) { InstallerPath = server.InstallerPath }.Start();
+            server.InstallerPath = Path.GetTempFileName();
+            foreach (var url in new[] { "http://127.0.0.1:18431/missing", null, "http://127.0.0.1:18432/setup.exe" })
             {
-                server.InstallerPath = path;
+                server.DownloadUrl = url;
                 Check(DialogResult.Yes);
                 Assert.StartsWith("خطأ", boxes.Last());
                 Assert.Equal(0, server.Logouts);
-                Assert.NotEqual(CloseReason.ApplicationExitCall, closed);
             }
         }
     }

@@ -1,4 +1,4 @@
-// بديل خادم الـ VPN (التحديثات والجلسات) على 127.0.0.1
+// بديل خادم الـ VPN على 127.0.0.1
 using Newtonsoft.Json;
 using System;
 using System.IO;
@@ -11,11 +11,10 @@ namespace VPNClientApp.Stubs
     public class VpnServer
     {
         private readonly HttpListener listener = new HttpListener();
-        private readonly string baseUrl;
-        public string Version, ReleaseNotes, InstallerPath;
+        public string Version, ReleaseNotes, InstallerPath, DownloadUrl;
         public int Logouts;
 
-        public VpnServer(int port) => listener.Prefixes.Add(baseUrl = $"http://127.0.0.1:{port}/");
+        public VpnServer(int port) => listener.Prefixes.Add($"http://127.0.0.1:{port}/");
 
         public static void Main(string[] args)
         {
@@ -40,7 +39,7 @@ namespace VPNClientApp.Stubs
             var request = context.Request.HttpMethod + " " + context.Request.Url.AbsolutePath;
             byte[] body = null;
             if (request == "GET /updates/version.json")
-                body = Encoding.UTF8.GetBytes(JsonConvert.SerializeObject(new { version = Version, release_notes = ReleaseNotes, download_url = baseUrl + "setup.exe" }));
+                body = Encoding.UTF8.GetBytes(JsonConvert.SerializeObject(new { version = Version, release_notes = ReleaseNotes, download_url = DownloadUrl ?? $"http://{context.Request.UserHostName}/setup.exe" }));
             else if (request == "GET /setup.exe" && File.Exists(InstallerPath))
                 body = File.ReadAllBytes(InstallerPath);
             else if (request == "POST /api/logout")
